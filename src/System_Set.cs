@@ -351,7 +351,7 @@ namespace WindowsFormsApplication1
             {
                 return;
             }
-            cmd("sc config " + ServicesName + " start=" + StartType);
+            cmd("sc config " + ServicesName + " start= " + StartType);
 
 
         }
@@ -387,7 +387,7 @@ namespace WindowsFormsApplication1
         /// Looks for "&lt;NameService&gt;.exe" beside the running assembly. Returns true when the
         /// service already exists or installs without error, and false only if installation threw.
         /// </summary>
-        private bool InstallService(string NameService)
+        public bool InstallService(string NameService)
         {
 
 
