@@ -14,7 +14,7 @@ export LD_LIBRARY_PATH=$run MONO_IOMAP=all MONO_REGISTRY_PATH=$REGISTRY PATH=$ro
 export http_proxy=http://127.0.0.1:8899
 
 pgrep -x cupsd >/dev/null || cupsd
-lpadmin -p VAPrinter -E -v file:///dev/null
+for i in 1 2 3 4 5; do lpadmin -p VAPrinter -E -v file:///dev/null && break; sleep 1; done
 pkill -x VaSvr.exe && sleep 0.5
 vap=$REGISTRY/LocalMachine/system/currentcontrolset/control/terminal\ server/wds/vapwd/tds/tcp/values.xml
 setsid VaSvr.exe $(sed -n 's/^Port=\([0-9]*\).*/\1/p' "$root/stubs/VaSvr.ini") \
