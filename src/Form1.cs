@@ -131,8 +131,11 @@ namespace WindowsFormsApplication1
 
         private void btnStartType_Click(object sender, EventArgs e)
         {
-            Sys_Fun.ServicesStartManager(cmbStartType.Text, txtService.Text);
-            Sys_Fun.SaveLog("服务" + txtService.Text + "启动类型：" + cmbStartType.Text);
+            RunJob("服务" + txtService.Text + "启动类型", () =>
+            {
+                Sys_Fun.ServicesStartManager(cmbStartType.Text, txtService.Text);
+                return cmbStartType.Text;
+            });
             Sys_Fun.DispLog(txtLog);
         }
 
