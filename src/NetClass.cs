@@ -37,6 +37,7 @@ namespace WindowsFormsApplication1
                 client.Host = SmtpServer;
 
                 client.DeliveryMethod = SmtpDeliveryMethod.Network;
+                client.EnableSsl = true;
                 // Credentials are always sent, even when User and Pwd are empty.
                 client.Credentials = new System.Net.NetworkCredential(User, Pwd);
                 try
@@ -62,7 +63,7 @@ namespace WindowsFormsApplication1
 
             try
             {
-                string VersionID = Application.ProductVersion.ToString();
+                string VersionID = new Version(Application.ProductVersion).ToString(2);
                 WebClient SoftWebClient = new WebClient();
                 SoftWebClient.Credentials = CredentialCache.DefaultCredentials;
                 Byte[] pageData = SoftWebClient.DownloadData("http://update.example/version.html");
@@ -247,11 +248,12 @@ namespace WindowsFormsApplication1
                 }
                 // 关闭两个流
                 strm.Close();
-                // The streams are closed only on the success path.
                 fs.Close();
             }
             catch (Exception)
             {
+                fs.Close();
+                throw;
             }
         }
 

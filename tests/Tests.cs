@@ -89,6 +89,31 @@ namespace WindowsFormsApplication1
             Server.WaitForExit();
         }
 
+        // Runs Job, closing each message box it shows (Mono's MessageBoxForm), and returns their text.
+        static string Boxes(Action Job)
+        {
+            string Text = "";
+            System.Windows.Forms.Timer Closer = new System.Windows.Forms.Timer { Interval = 200 };
+            Closer.Tick += (sender, e) =>
+            {
+                foreach (Form Box in Application.OpenForms.Cast<Form>().Where(Open => Open.Modal).ToArray())
+                {
+                    Text += Box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Box);
+                    Box.Close();
+                }
+            };
+            Closer.Start();
+            try
+            {
+                Job();
+            }
+            finally
+            {
+                Closer.Dispose();
+            }
+            return Text;
+        }
+
         [Fact]
         public void CheckButtonListsEveryCheckAndLogShowsThem()
         {
@@ -245,7 +270,10 @@ namespace WindowsFormsApplication1
         public void SendEmailDelivers()
         {
             string Subject = "VA log " + Guid.NewGuid();
-            Assert.True(NetClass.SendEmail("127.0.0.1", "", "", "va@example.com", "admin@example.com", Subject, "日志正文"));
+            // The server takes mail only after STARTTLS and a login.
+            bool Sent = false;
+            string Shown = Boxes(() => Sent = NetClass.SendEmail("127.0.0.1", "va", "va_mail", "va@example.com", "admin@example.com", Subject, "日志正文"));
+            Assert.True(Sent, Shown);
             string Mail = Directory.GetFiles(Path.Combine(Root, "run/mail/new")).Select(File.ReadAllText).Single(Text => Text.Contains(Subject));
             Assert.Contains("From: \"VA_Chk_Fix\" <va@example.com>", Mail);
             string Body = Mail.Substring(Mail.IndexOf("\n\n") + 2);
@@ -261,6 +289,15 @@ namespace WindowsFormsApplication1
             Net_Fun.FtpWeb("127.0.0.1:2121", "logs", "va", "va_ftp");
             Net_Fun.Upload(Dir + "\\" + Name);
             Assert.Equal("上传测试", File.ReadAllText(Path.Combine(Root, "run/ftp/logs", Name)));
+            Net_Fun.FtpWeb("127.0.0.1:2121", "logs", "va", "wrong");
+            Assert.ThrowsAny<WebException>(() => Net_Fun.Upload(Dir + "\\" + Name));
+        }
+
+        [Fact]
+        public void SoftUpDataShowsNewerVersion()
+        {
+            // Application.ProductVersion is this test program's, "1.0.0".
+            Assert.Equal("最新版本：1.1\r\n更新说明：修复VAP端口检查，新增服务启动类型设置", Boxes(NetClass.SoftUpData));
         }
 
         [Fact]
