@@ -85,6 +85,7 @@ namespace WindowsFormsApplication1
             int LUA = Convert.ToInt32(Convert.ToUInt16(Key.GetValue("EnableLUA")));//0
 
             int PSD = Convert.ToInt32(Convert.ToUInt16(Key.GetValue("PromptOnSecureDesktop")));//0
+            Key.Close();
 
             if ((CBA == 0) && (LUA == 0) && (PSD == 0))
             {
@@ -121,7 +122,7 @@ namespace WindowsFormsApplication1
             }
             else
             {
-                string BootIni = new StreamReader("c:\\boot.ini", Encoding.Default).ReadToEnd();
+                string BootIni = File.ReadAllText("c:\\boot.ini", Encoding.Default);
                 int NeedDisaleDEP = BootIni.IndexOf("OptOut");
 
                 if (NeedDisaleDEP < 1)
@@ -268,7 +269,7 @@ namespace WindowsFormsApplication1
                 return "win7";
                 
             }
-            else if (Major == 6 && Minor == 0 && OsV.Revision == 6000)//vista
+            else if (Major == 6 && Minor == 0 && OsV.Build == 6000)//vista
             {
 
                 return "winvista";
@@ -321,9 +322,9 @@ namespace WindowsFormsApplication1
                 {
                     
                     myService.Stop();
-                    // The 3-second pauses give the service time to change state before the next
-                    // command. Stop and Start do not wait for completion.
-                    Thread.Sleep(3000);
+                    // Stop and Start do not wait for completion, so each is followed by a wait of
+                    // up to 30 seconds for the new state before the next command.
+                    myService.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                     myService.Start();
                     
                 }
@@ -331,9 +332,9 @@ namespace WindowsFormsApplication1
                 {
                     
                     myService.Start();
-                    Thread.Sleep(3000);
+                    myService.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
                     myService.Stop();
-                    Thread.Sleep(3000);
+                    myService.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                     myService.Start();
                     
                 }
@@ -400,7 +401,7 @@ namespace WindowsFormsApplication1
                     string dir = exeName.Substring(0, exeName.LastIndexOf('\\') + 1);
                     string pathStr = dir + NameService + ".exe";
 
-                    InstallmyService(null, pathStr);
+                    InstallmyService(new Hashtable(), pathStr);
                 }
                 catch
                 {

@@ -104,6 +104,7 @@ namespace WindowsFormsApplication1
             RegistryKey Get_VAP_Port = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Terminal Server\Wds\vapwd\Tds\tcp", true);
 
             int VA_Port = Convert.ToInt32(Convert.ToUInt16(Get_VAP_Port.GetValue("PortNumber")));//8081
+            Get_VAP_Port.Close();
             System_Set Run_Net = new System_Set();
             Sys_Fun.SaveLog("VAP:" + VA_Port);
             string NetState = Run_Net.cmd("netstat /ano |findstr \"\\<" + VA_Port + "\\>\"");
@@ -150,7 +151,7 @@ namespace WindowsFormsApplication1
             {
                 foreach (string userName in GetUsersArrayList(new DirectoryEntry("WinNT://" + Environment.MachineName + "/" + localGroup + ",group")))
                 {
-                    userInfoList.Add(GetSingleUserInfo(userName, localGroup));
+                    userInfoList.Add(GetSingleUserInfo(userName, localGroup) ?? new UserInfo { UserName = userName });
                 }
             }
             catch (Exception err)
@@ -328,6 +329,8 @@ namespace WindowsFormsApplication1
             //读取字节	
             int Menu01 = Convert.ToInt16(HKEY_LOCAL_MACHINE01.GetValue("UserAuthentication"));//0
             int Menu02 = Convert.ToInt16(HKEY_LOCAL_MACHINE02.GetValue("UserAuthentication"));//0
+            HKEY_LOCAL_MACHINE01.Close();
+            HKEY_LOCAL_MACHINE02.Close();
 
 
             //Get NLA开关状态
@@ -389,6 +392,12 @@ namespace WindowsFormsApplication1
             int TezhengMaStart = All_String.IndexOf("ls = 1");
 
             Sys_Fun.SaveLog("ls = 1 Index:" + TezhengMaStart);
+            if (TezhengMaStart < 0)
+            {
+                Sread.Dispose();
+                File.Delete(SlmgrPathToTmp);
+                return false;
+            }
 
 
             string FrefixCmd = "CreateObject(\"Wscript.Shell\")";
