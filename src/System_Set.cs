@@ -8,7 +8,6 @@ using System.IO;
 using System.Diagnostics;
 using System.Drawing.Printing;
 using System.ServiceProcess;
-using System.Threading;
 using System.Reflection;
 using System.Configuration.Install;
 using System.Collections;
