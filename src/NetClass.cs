@@ -30,7 +30,6 @@ namespace WindowsFormsApplication1
                 Msg.IsBodyHtml = false;
                 Msg.Priority = MailPriority.High;//邮件优先级
                 Msg.BodyEncoding = System.Text.Encoding.UTF8;
-                Msg.Priority = MailPriority.High;
 
                 SmtpClient client = new SmtpClient();
 
@@ -48,7 +47,7 @@ namespace WindowsFormsApplication1
                 catch (Exception em)
                 {
                     
-                    MessageBox.Show(em.Message.ToString(),
+                    MessageBox.Show(em.Message,
                     "反馈信息：",
                     MessageBoxButtons.OK,
                     MessageBoxIcon.Information);
@@ -68,23 +67,23 @@ namespace WindowsFormsApplication1
                 SoftWebClient.Credentials = CredentialCache.DefaultCredentials;
                 Byte[] pageData = SoftWebClient.DownloadData("http://update.example/version.html");
                 string strWeb = Encoding.UTF8.GetString(pageData);
-                int Start_Sring = strWeb.IndexOf("||");
+                int Start_String = strWeb.IndexOf("||");
 
                 // A marker at index 0 or 1 is treated the same as no marker, so at least two
                 // characters must come before it.
-                if (Start_Sring > 1)
+                if (Start_String > 1)
                 {
-                    // Lenth is the distance between the opening and closing markers. For
-                    // "ab||2.1||", Start_Sring is 2, the closing marker is at 7, Lenth is 5, and
+                    // Length is the distance between the opening and closing markers. For
+                    // "ab||2.1||", Start_String is 2, the closing marker is at 7, Length is 5, and
                     // the substring from 4 with length 3 gives "2.1".
-                    int Lenth = strWeb.IndexOf("||", Start_Sring + 2) - Start_Sring;
-                    string NewVerID = strWeb.Substring(Start_Sring + 2, Lenth - 2);
+                    int Length = strWeb.IndexOf("||", Start_String + 2) - Start_String;
+                    string NewVerID = strWeb.Substring(Start_String + 2, Length - 2);
 
-                    int UPDateLog01 = strWeb.IndexOf("|||");
-                    if (UPDateLog01 > 1)
+                    int UpdateLogStart = strWeb.IndexOf("|||");
+                    if (UpdateLogStart > 1)
                     {
-                        int StartPoint = strWeb.IndexOf("|||", UPDateLog01 + 3) - UPDateLog01;
-                        string GetLogString = strWeb.Substring(UPDateLog01 + 3, StartPoint - 3);
+                        int UpdateLogLength = strWeb.IndexOf("|||", UpdateLogStart + 3) - UpdateLogStart;
+                        string UpdateLog = strWeb.Substring(UpdateLogStart + 3, UpdateLogLength - 3);
 
                         // Versions are compared as numbers, not as text, so "2.10" equals "2.1".
                         if (Convert.ToDouble(NewVerID) == Convert.ToDouble(VersionID))
@@ -97,7 +96,7 @@ namespace WindowsFormsApplication1
                         else if (Convert.ToDouble(NewVerID) > Convert.ToDouble(VersionID))
                         {
 
-                            MessageBox.Show("最新版本：" + NewVerID + "\r\n" + "更新说明：" + GetLogString,
+                            MessageBox.Show("最新版本：" + NewVerID + "\r\n" + "更新说明：" + UpdateLog,
                             "提示：",
                             MessageBoxButtons.OK,
                             MessageBoxIcon.Information);
@@ -133,7 +132,7 @@ namespace WindowsFormsApplication1
             }
             catch(WebException err)
             {
-                MessageBox.Show(err.Message.ToString());
+                MessageBox.Show(err.Message);
             }
         }
 
@@ -142,23 +141,22 @@ namespace WindowsFormsApplication1
         {
             try
             {
-                string VersionID = Application.ProductVersion.ToString();
                 WebClient SoftWebClient = new WebClient();
                 SoftWebClient.Credentials = CredentialCache.DefaultCredentials;
                 Byte[] pageData = SoftWebClient.DownloadData("http://update.example/version.html");
                 string strWeb = Encoding.UTF8.GetString(pageData);
-                int Start_Sring = strWeb.IndexOf("||||");
-                if (Start_Sring > 1)
+                int Start_String = strWeb.IndexOf("||||");
+                if (Start_String > 1)
                 {
-                    int Lenth = strWeb.IndexOf("||||", Start_Sring + 4) - Start_Sring;
-                    string NewVerID = strWeb.Substring(Start_Sring + 4, Lenth - 4);
+                    int Length = strWeb.IndexOf("||||", Start_String + 4) - Start_String;
+                    string NewsString = strWeb.Substring(Start_String + 4, Length - 4);
 
-                    int SplitNum = NewVerID.IndexOf("`");
+                    int SplitNum = NewsString.IndexOf("`");
                     // StrLength - 1 is exactly the text after the backtick. For "T`Body", SplitNum
                     // is 1, StrLength is 5, and Substring(2, 4) gives "Body".
-                    int StrLength = NewVerID.Length - SplitNum;
-                    string NewsTitle = NewVerID.Substring(0, SplitNum);
-                    string NewsBody = NewVerID.Substring(SplitNum + 1, StrLength - 1);
+                    int StrLength = NewsString.Length - SplitNum;
+                    string NewsTitle = NewsString.Substring(0, SplitNum);
+                    string NewsBody = NewsString.Substring(SplitNum + 1, StrLength - 1);
 
 
                     return new string[] { NewsTitle, NewsBody };
