@@ -79,11 +79,11 @@ namespace WindowsFormsApplication1
 
             RegistryKey Key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System", true);
 
-            int CBA = Convert.ToInt32(Convert.ToUInt16(Key.GetValue("ConsentPromptBehaviorAdmin")));//0
+            int CBA = Convert.ToUInt16(Key.GetValue("ConsentPromptBehaviorAdmin"));//0
 
-            int LUA = Convert.ToInt32(Convert.ToUInt16(Key.GetValue("EnableLUA")));//0
+            int LUA = Convert.ToUInt16(Key.GetValue("EnableLUA"));//0
 
-            int PSD = Convert.ToInt32(Convert.ToUInt16(Key.GetValue("PromptOnSecureDesktop")));//0
+            int PSD = Convert.ToUInt16(Key.GetValue("PromptOnSecureDesktop"));//0
             Key.Close();
 
             if ((CBA == 0) && (LUA == 0) && (PSD == 0))
@@ -107,9 +107,9 @@ namespace WindowsFormsApplication1
             {
                 string DataBaseDepString = cmd(Application.StartupPath + "\\Tools\\bcd.exe");
 
-                int NeedDisaleDEP = DataBaseDepString.IndexOf("OptOut");
+                int NeedDisableDEP = DataBaseDepString.IndexOf("OptOut");
 
-                if (NeedDisaleDEP < 1)
+                if (NeedDisableDEP < 1)
                 {
                     return true;
                 }
@@ -122,9 +122,9 @@ namespace WindowsFormsApplication1
             else
             {
                 string BootIni = File.ReadAllText("c:\\boot.ini", Encoding.Default);
-                int NeedDisaleDEP = BootIni.IndexOf("OptOut");
+                int NeedDisableDEP = BootIni.IndexOf("OptOut");
 
-                if (NeedDisaleDEP < 1)
+                if (NeedDisableDEP < 1)
                 {
                     return true;
                 }
@@ -140,7 +140,6 @@ namespace WindowsFormsApplication1
         public bool SetupVAprint()
         {
             PrinterSettings.StringCollection strCollection = PrinterSettings.InstalledPrinters;
-            int num = strCollection.Count;
             foreach (object item in strCollection)
             {
 
@@ -161,8 +160,8 @@ namespace WindowsFormsApplication1
             
             FileVersionInfo MstsAxLib = FileVersionInfo.GetVersionInfo(@"C:\Windows\System32\mstscax.dll");
            
-            int Ver01 = MstsAxLib.FileMajorPart;
-            int Ver02 = MstsAxLib.FileMinorPart;
+            int FileMajor = MstsAxLib.FileMajorPart;
+            int FileMinor = MstsAxLib.FileMinorPart;
 
             Version OsVer = Environment.OSVersion.Version;
             int Major = OsVer.Major;
@@ -171,7 +170,7 @@ namespace WindowsFormsApplication1
             // On 6.2 and 6.3, the check passes only when the minor file version is below 3.
             if (Major == 6 && Minor == 2 || Major == 6 && Minor == 3)
             {
-                if (Ver01 >= 6 && Ver02 < 3)
+                if (FileMajor >= 6 && FileMinor < 3)
                 {
                     MstscaxVerInfo = Major.ToString() + Minor.ToString();
                     return true;
@@ -184,7 +183,7 @@ namespace WindowsFormsApplication1
             }
             else if (Major == 6 && Minor == 1)
             {
-                if (Ver01 >= 6 && Ver02 >= 1)
+                if (FileMajor >= 6 && FileMinor >= 1)
                 {
                     MstscaxVerInfo = Major.ToString() + Minor.ToString();
                     return true;
@@ -197,7 +196,7 @@ namespace WindowsFormsApplication1
             }
             else if (Major == 6 && Minor == 0)
             {
-                if (Ver01 >= 6 && Ver02 >= 0)
+                if (FileMajor >= 6 && FileMinor >= 0)
                 {
                     MstscaxVerInfo = Major.ToString() + Minor.ToString();
                     return true;
@@ -210,7 +209,7 @@ namespace WindowsFormsApplication1
             }
             else if (Major == 5 && Minor == 1)
             {
-                if (Ver01 >= 7 && Ver02 >= 0)
+                if (FileMajor >= 7 && FileMinor >= 0)
                 {
                     MstscaxVerInfo = Major.ToString() + Minor.ToString();
                     return true;
@@ -223,7 +222,7 @@ namespace WindowsFormsApplication1
             }
             else if (Major == 10 & Minor == 0)
             {
-                if (Ver01 >= 7 && Ver02 >= 0)
+                if (FileMajor >= 7 && FileMinor >= 0)
                 {
                     MstscaxVerInfo = Major.ToString() + Minor.ToString();
                     return true;
@@ -391,7 +390,7 @@ namespace WindowsFormsApplication1
         {
 
 
-            bool isNull = true;
+            bool isInstalled = true;
             if (IsServiceIsExisted(NameService) == false)
             {
                 try
@@ -404,10 +403,10 @@ namespace WindowsFormsApplication1
                 }
                 catch
                 {
-                    isNull = false;
+                    isInstalled = false;
                 }
             }
-            return isNull;
+            return isInstalled;
         }
 
         public class SystemVerInfo
@@ -492,7 +491,6 @@ namespace WindowsFormsApplication1
             sw.Write(DateTime.Now.ToString("HH:mm:ss") + "-->" + txt + "\r\n\r\n");
             sw.Close();
             fs.Close();
-            sw.Dispose();
             sw.Dispose();
         }
 
