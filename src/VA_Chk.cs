@@ -23,8 +23,6 @@ namespace WindowsFormsApplication1
         public bool VA_Port_Chk(string VAServerPath)
         {
 
-            Form Chk_VA_Port = Application.OpenForms["Form1"];
-
            
 
             //获取VAP端口
@@ -98,27 +96,23 @@ namespace WindowsFormsApplication1
         //检查VAP端口开放
         public bool VA_Vap_Chk()
         {
-            
-            Form Chk_Vap_Port = Application.OpenForms["Form1"];
-
             RegistryKey Get_VAP_Port = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Terminal Server\Wds\vapwd\Tds\tcp", true);
 
-            int VA_Port = Convert.ToInt32(Convert.ToUInt16(Get_VAP_Port.GetValue("PortNumber")));//8081
+            int VA_Port = Convert.ToUInt16(Get_VAP_Port.GetValue("PortNumber"));//8081
             Get_VAP_Port.Close();
-            System_Set Run_Net = new System_Set();
             Sys_Fun.SaveLog("VAP:" + VA_Port);
-            string NetState = Run_Net.cmd("netstat /ano |findstr \"\\<" + VA_Port + "\\>\"");
+            string NetState = Sys_Fun.cmd("netstat /ano |findstr \"\\<" + VA_Port + "\\>\"");
 
             Sys_Fun.SaveLog("Netstat:" + NetState);
-            int VAP_8081_Index = NetState.IndexOf("0.0.0.0:" + Convert.ToString(VA_Port));
-            if (VAP_8081_Index < 1)
+            int VAP_Listen_Index = NetState.IndexOf("0.0.0.0:" + VA_Port);
+            if (VAP_Listen_Index < 1)
             {
                 Sys_Fun.SaveLog("NetstatVAPIndex:False");
                 return false;
             }
             else
             {
-                Sys_Fun.SaveLog("NetstatVAPIndex:" + VAP_8081_Index.ToString());
+                Sys_Fun.SaveLog("NetstatVAPIndex:" + VAP_Listen_Index);
                 return true;
             }
         }
@@ -244,18 +238,14 @@ namespace WindowsFormsApplication1
         public List<VA_User_Info> VA_User_Is_Admin(out int NoAdmin)
         {
 
-            Form Chk_User_Admin = Application.OpenForms["Form1"];
 
-
-            List<UserInfo> VA_Users = new List<UserInfo>();
-            VA_Users = GetUserInfoArrayList("VA Users");
+            List<UserInfo> VA_Users = GetUserInfoArrayList("VA Users");
             int VA_Users_Num = VA_Users.Count;
 
             bool isInAdmin = false;
  
 
-            System_Set Run_Cmd = new System_Set();
-            string Getlocaladmingroup = Run_Cmd.cmd("net localgroup administrators");
+            string Getlocaladmingroup = Sys_Fun.cmd("net localgroup administrators");
 
            
             List<VA_User_Info> AdminList = new List<VA_User_Info>();
@@ -266,7 +256,7 @@ namespace WindowsFormsApplication1
             {
                 // This is a plain substring search over the command's text, so a name contained in
                 // another listed name counts as present. A match at index 0 counts as absent.
-                isInAdmin = Getlocaladmingroup.IndexOf(VA_Users[i].UserName) < 1 ? false : true;
+                isInAdmin = Getlocaladmingroup.IndexOf(VA_Users[i].UserName) >= 1;
 
                 if (isInAdmin == false)
                 {
@@ -300,12 +290,10 @@ namespace WindowsFormsApplication1
         public bool Vasvr_Sig(string VAWork)
         {
 
-            Form Chk_Vasvr_Sig = Application.OpenForms["Form1"];
+            string SignatureVerificationResult = Sys_Fun.cmd(".\\Tools\\SigCheck.exe \"" + (VAWork ?? "").Replace("\"", "") + "\"");//签名验证
 
-            string SignatureVerificationResual = Sys_Fun.cmd(".\\Tools\\SigCheck.exe \"" + (VAWork ?? "").Replace("\"", "") + "\"");//签名验证
-
-            Sys_Fun.SaveLog("SigCheckResual:" + SignatureVerificationResual);
-            int VA_Sig_Index = SignatureVerificationResual.IndexOf("Signing date");
+            Sys_Fun.SaveLog("SigCheckResual:" + SignatureVerificationResult);
+            int VA_Sig_Index = SignatureVerificationResult.IndexOf("Signing date");
             if (VA_Sig_Index < 1)
             {
                 Sys_Fun.SaveLog("VaSvrSigIndex:" + VA_Sig_Index);
@@ -323,18 +311,18 @@ namespace WindowsFormsApplication1
         {
 
             //读取字节	
-            RegistryKey HKEY_LOCAL_MACHINE01 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Terminal Server\WinStations\RDP-Tcp", true);
-            RegistryKey HKEY_LOCAL_MACHINE02 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\ControlSet001\Control\Terminal Server\WinStations\RDP-Tcp", true);
+            RegistryKey RdpTcpKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Terminal Server\WinStations\RDP-Tcp", true);
+            RegistryKey RdpTcpKey001 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\ControlSet001\Control\Terminal Server\WinStations\RDP-Tcp", true);
 
             //读取字节	
-            int Menu01 = Convert.ToInt16(HKEY_LOCAL_MACHINE01.GetValue("UserAuthentication"));//0
-            int Menu02 = Convert.ToInt16(HKEY_LOCAL_MACHINE02.GetValue("UserAuthentication"));//0
-            HKEY_LOCAL_MACHINE01.Close();
-            HKEY_LOCAL_MACHINE02.Close();
+            int UserAuth = Convert.ToInt16(RdpTcpKey.GetValue("UserAuthentication"));//0
+            int UserAuth001 = Convert.ToInt16(RdpTcpKey001.GetValue("UserAuthentication"));//0
+            RdpTcpKey.Close();
+            RdpTcpKey001.Close();
 
 
             //Get NLA开关状态
-            if ((Menu02 == 0) && (Menu01 == 0))
+            if ((UserAuth001 == 0) && (UserAuth == 0))
             {
                 return true;
 
@@ -354,16 +342,16 @@ namespace WindowsFormsApplication1
             Sys_Fun.SaveLog("System Active Chk Start ...");
 
             //获取系统激活状态
-            string VBSFile = Environment.GetEnvironmentVariable("temp") + @"\ls.txt";
+            string LsFile = Environment.GetEnvironmentVariable("temp") + @"\ls.txt";
 
             // A stale ls.txt is removed first; otherwise a previous run could make this one pass.
-            if (File.Exists(VBSFile))
+            if (File.Exists(LsFile))
             {
-                File.Delete(VBSFile);
+                File.Delete(LsFile);
             }
-            Sys_Fun.SaveLog("Ls.txt Path :" + VBSFile);
+            Sys_Fun.SaveLog("Ls.txt Path :" + LsFile);
 
-            string SlmgrPathTmp = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\slmgr.vbs";
+            string SlmgrPath = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\slmgr.vbs";
             
 
             string SlmgrPathToTmp = Application.StartupPath + "\\slmgr_tmp.vbs";
@@ -381,7 +369,7 @@ namespace WindowsFormsApplication1
                 File.Delete(SlmgrPathToTmp);
             }
             // The system script is copied before it is edited, so only the copy is changed.
-            File.Copy(SlmgrPathTmp, SlmgrPathToTmp);
+            File.Copy(SlmgrPath, SlmgrPathToTmp);
 
             //读取slmgr_tmp.vbs文件
             StreamReader Sread = File.OpenText(SlmgrPathToTmp);
@@ -400,10 +388,10 @@ namespace WindowsFormsApplication1
             }
 
 
-            string FrefixCmd = "CreateObject(\"Wscript.Shell\")";
+            string PrefixCmd = "CreateObject(\"Wscript.Shell\")";
             string PostfixCmd = ".Run" + "\"cmd /c echo 2 >%temp%\\ls.txt\"";
 
-            string NewCmd = FrefixCmd + PostfixCmd;
+            string NewCmd = PrefixCmd + PostfixCmd;
 
             Sys_Fun.SaveLog("Cmd:" + NewCmd);
             //特征码后插入
@@ -432,7 +420,7 @@ namespace WindowsFormsApplication1
 
 
             // The result must be captured before the temporary files are deleted.
-            bool ck_ls = File.Exists(VBSFile);
+            bool ck_ls = File.Exists(LsFile);
 
             //删除Slmgr_tmp.vbs文件
             File.Delete(SlmgrPathToTmp);
